@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+
+public static class ArrayPool<T>
+{
+	private static readonly List<T[]> pool = new List<T[]>();
+
+	public static T[] Get(int minLength)
+	{
+		if (ArrayPool<T>.pool.Count == 0)
+		{
+			return new T[minLength];
+		}
+		int num = 0;
+		int index = 0;
+		for (int i = 0; i < ArrayPool<T>.pool.Count; i++)
+		{
+			int length = ArrayPool<T>.pool[i].Length;
+			if (num < length)
+			{
+				num = length;
+				index = i;
+			}
+		}
+		if (num >= minLength)
+		{
+			T[] result = ArrayPool<T>.pool[index];
+			ArrayPool<T>.pool.RemoveAt(index);
+			return result;
+		}
+		ArrayPool<T>.pool.RemoveAt(index);
+		return new T[minLength];
+	}
+
+	public static void Release(T[] data)
+	{
+		Array.Clear(data, 0, data.Length);
+		ArrayPool<T>.pool.Add(data);
+	}
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+
+public static class ListPool<T>
+{
+	private static readonly List<List<T>> pool = new List<List<T>>();
+
+	public static List<T> Get(int minLength)
+	{
+		if (ListPool<T>.pool.Count == 0)
+		{
+			return new List<T>(minLength);
+		}
+		int num = 0;
+		int index = 0;
+		for (int i = 0; i < ListPool<T>.pool.Count; i++)
+		{
+			int capacity = ListPool<T>.pool[i].Capacity;
+			if (num < capacity)
+			{
+				num = capacity;
+				index = i;
+			}
+		}
+		List<T> result = ListPool<T>.pool[index];
+		ListPool<T>.pool.RemoveAt(index);
+		return result;
+	}
+
+	public static void Release(List<T> list)
+	{
+		list.Clear();
+		ListPool<T>.pool.Add(list);
+	}
+}

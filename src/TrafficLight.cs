@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class TrafficLight : MonoBehaviour {
+    public int BlockIndex;
+    
+	/// <summary>
+	/// Turns off ConstanceSpeed on any car that enters, so the car stops moving at the light.
+	/// </summary>
+	public void OnTriggerEnter(Collider other)
+    {
+        if (other.CompareTag("Car")) {
+            var enable = other.GetComponent<ConstanceSpeed>();
+            if (enable != null) {
+                enable.enabled = false;
+            }
+        }
+    }
+}
