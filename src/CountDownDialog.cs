@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MaterialUI;
+using MovementEffects;
 using UnityEngine;
 using UnityEngine.UI;
 

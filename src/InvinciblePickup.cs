@@ -1,3 +1,4 @@
+using MovementEffects;
 using System.Collections.Generic;
 using UnityEngine;
 
