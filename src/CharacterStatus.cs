@@ -22,7 +22,7 @@ public class CharacterStatus : MonoBehaviour
     private void BreakDown()
     {
         Functional = false;
-        foreach (InputComponent input in GetComponents<InputComponent>())
+        foreach (InputComponent input in GetComponentsInChildren<InputComponent>())
         {
             input.enabled = false;
         }

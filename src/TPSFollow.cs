@@ -48,13 +48,13 @@ public class TPSFollow : MonoBehaviour
 		float currentRotationAngle = transform.eulerAngles.y;
 		float currentHeight = transform.position.y;
 
-		// Yaw only follows when the angle gap exceeds minDampingAngle or the gap has lasted past
-		// the holding threshold, so small turns do not swing the camera at once.
+		// Yaw starts following when the angle gap exceeds minDampingAngle or has lasted past the
+		// holding threshold, so small turns do not swing the camera at once, then follows until caught up.
 		if (isRotating || Mathf.Abs(Mathf.DeltaAngle(currentRotationAngle, wantedRotationAngle)) > minDampingAngle || rotationHoldingDuration > rotationHoldingDurationThreshold) {
 			currentRotationAngle = Mathf.LerpAngle(currentRotationAngle, wantedRotationAngle, rotationDamping * Time.deltaTime);
 
 			rotationHoldingDuration = 0f;
-			isRotating = Mathf.Approximately(currentRotationAngle, wantedRotationAngle);
+			isRotating = Mathf.Abs(Mathf.DeltaAngle(currentRotationAngle, wantedRotationAngle)) > 0.01f;
 		} else {
 			// Counts how long the camera has held a small angle gap; past the threshold the next
 			// frame catches up.

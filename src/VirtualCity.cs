@@ -151,6 +151,7 @@ public class VirtualCity : MonoBehaviour
             area.Lands.Clear();
             Array.Clear(area.Neighbours, 0, 4);
             area.AreaObject = null;
+            area.Center = Vector3.zero;
             area.generated = false;
         }
 
@@ -334,10 +335,10 @@ public class VirtualCity : MonoBehaviour
     /// <returns>The block index.</returns>
     private int GetAreaBlock(Vector4 offset)
     {
-        // Maps an offset to a grid index. Each axis is clamped to one cell either way; offset.x =
-        // 1.6*BlockSize gives floor(1 + 1.5) = 2 for the column. Positive z gives a lower row, so
-        // z = +2*BlockSize lands in row 0.
-        Vector4 vec = offset/BlockSize;
+        // Maps an offset to a grid index in areas of BlockSize*2, each axis clamped to one cell
+        // either way; offset.x = 1.6*BlockSize is 0.8 of an area and gives floor(0.8 + 1.5) = 2 for
+        // the column. Positive z gives a lower row, so z = +2*BlockSize lands in row 0.
+        Vector4 vec = offset/(BlockSize*2f);
 
         return Mathf.FloorToInt(Mathf.Clamp(vec.x, -1f, 1f) + 0.5f + 1f) +
                     Mathf.FloorToInt(Mathf.Clamp(-vec.z, -1f, 1f) + 0.5f + 1f)*3;
@@ -407,6 +408,7 @@ public class VirtualCity : MonoBehaviour
     {
         // generate first block
         Area centerArea = ObjectPool<Area>.Get();
+        centerArea.Center = center;
         // The first middle area always has a vertical road, Up and Down, so the player starts on a
         // road.
         centerArea.Generate(false, true, false, true);
@@ -442,7 +444,7 @@ public class VirtualCity : MonoBehaviour
                     Transform trans = area.AreaObject.transform;
                     // Only the direct children are despawned; the container itself is destroyed
                     // after.
-                    for (int j = 0; j < trans.childCount; j++)
+                    for (int j = trans.childCount - 1; j >= 0; j--)
                     {
                         TrashMan.despawn(trans.GetChild(j).gameObject);
                     }
@@ -530,7 +532,7 @@ public class VirtualCity : MonoBehaviour
                 {
                     // recycle cars
                     Transform trans = area.AreaObject.transform;
-                    for (int j = 0; j < trans.childCount; j++)
+                    for (int j = trans.childCount - 1; j >= 0; j--)
                     {
                         TrashMan.despawn(trans.GetChild(j).gameObject);
                     }

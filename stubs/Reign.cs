@@ -135,13 +135,14 @@ namespace Reign
     public static class InAppPurchaseManager
     {
         public static bool NextBuyPaid;
+        public static bool Available = true;
 
         public static InAppPurchaseAPI MainInAppAPI { get; private set; }
 
         public static void Init(InAppPurchaseDesc desc, InAppPurchaseCreatedCallbackMethod callback)
         {
             MainInAppAPI = new InAppPurchaseAPI(desc);
-            callback(true);
+            callback(Available);
         }
     }
 

@@ -129,6 +129,10 @@ namespace UnityEngine
             {
                 active = value;
                 EngineLoop.Refresh(this);
+                if (!value)
+                {
+                    Physics.DropInactive();
+                }
             }
         }
 
@@ -915,11 +919,13 @@ namespace UnityEngine
     public static class Time
     {
         static float frameDelta;
+        static double gameTime;
+        static double realTime;
 
         internal static bool inFixedStep;
 
-        public static float time { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
+        public static float time { get { return (float)gameTime; } }
+        public static float realtimeSinceStartup { get { return (float)realTime; } }
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; }
@@ -932,7 +938,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = realtimeSinceStartup = unscaledDeltaTime = frameDelta = 0f;
+            gameTime = realTime = 0d;
+            unscaledDeltaTime = frameDelta = 0f;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
@@ -942,9 +949,10 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = realDelta;
-            realtimeSinceStartup += realDelta;
+            // Summed in decimal steps, so that 50 frames of 0.02 s make exactly one second.
+            realTime += (double)(decimal)realDelta;
             frameDelta = realDelta * timeScale;
-            time += frameDelta;
+            gameTime += (double)(decimal)frameDelta;
         }
     }
 }

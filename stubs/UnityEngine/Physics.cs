@@ -138,6 +138,17 @@ namespace UnityEngine
             touching.Clear();
         }
 
+        /// <summary>
+        /// An inactive collider loses its contacts, so once active again its overlaps begin anew.
+        /// </summary>
+        internal static void DropInactive()
+        {
+            foreach (var pair in touching.Keys.Where(p => !p.Key.gameObject.activeInHierarchy || !p.Value.gameObject.activeInHierarchy).ToArray())
+            {
+                touching.Remove(pair);
+            }
+        }
+
         static IEnumerable<Collider> Colliders(int layerMask)
         {
             return Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0);
@@ -279,6 +290,7 @@ namespace UnityEngine
             }
             var colliders = Colliders(AllLayers).ToArray();
             var bodies = colliders.Select(c => c.attachedRigidbody).ToArray();
+            var allBounds = colliders.Select(c => c.bounds).ToArray();
             var now = new Dictionary<KeyValuePair<Collider, Collider>, bool>();
             var messages = new List<System.Action>();
             for (int i = 0; i < colliders.Length; i++)
@@ -293,7 +305,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    Bounds boundsA = a.bounds, boundsB = b.bounds;
+                    Bounds boundsA = allBounds[i], boundsB = allBounds[j];
                     var overlap = Vector3.Min(boundsA.max, boundsB.max) - Vector3.Max(boundsA.min, boundsB.min);
                     if (overlap.x < -ContactSlop || overlap.y < -ContactSlop || overlap.z < -ContactSlop)
                     {
@@ -336,6 +348,9 @@ namespace UnityEngine
                     {
                         Separate(bodyB, -normal, depth);
                     }
+                    // A body pushed out of one collider is not pushed again for the same overlap.
+                    allBounds[i] = a.bounds;
+                    allBounds[j] = b.bounds;
                     if (began)
                     {
                         var point = boundsA.center - normal * (Vector3.Dot(boundsA.extents, new Vector3(Mathf.Abs(normal.x), Mathf.Abs(normal.y), Mathf.Abs(normal.z))));
