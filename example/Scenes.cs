@@ -58,6 +58,7 @@ public static class Scenes
             tankTurret.bullet = bullet;
             tankTurret.shootPos = shootPos.transform;
             tankTurret.shootEffect = Child(turretObject, "Flash").AddComponent<ParticleSystem>();
+            tankTurret.shootEffect.playOnAwake = false;
             tankTurret.shootAudio = turretObject.AddComponent<AudioSource>();
         }
         return car;

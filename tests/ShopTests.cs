@@ -54,7 +54,8 @@ public class ShopTests
         var cars = selector.GetComponentsInChildren<CarInfo>().Select(c => c.gameObject).ToArray();
         Assert.Equal(new[] { "Blue car0", "Red car10", "Tank20" }, cars.Select(c => c.name + c.transform.position.x));
         Assert.True(cars.All(car => car.GetComponent<Rigidbody>().isKinematic
-            && !car.GetComponent<InputComponent>().enabled && !car.GetComponentInChildren<TrailRenderer>().enabled && car.transform.rotation != Quaternion.identity));
+            && !car.GetComponent<InputComponent>().enabled && !car.GetComponentInChildren<TrailRenderer>().enabled
+            && !car.GetComponentInChildren<ParticleSystem>().isPlaying && car.transform.rotation != Quaternion.identity));
         var camera = Camera.main.transform;
         Assert.True(cars[1].transform.localScale == Vector3.one * 2 && camera.position == new Vector3(10, 30, 40));
 

@@ -252,7 +252,14 @@ namespace UnityEngine
 
         Particle[] live = new Particle[0];
 
+        public bool playOnAwake = true;
+
         public bool isPlaying { get; private set; }
+
+        void Awake()
+        {
+            isPlaying = playOnAwake;
+        }
 
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
