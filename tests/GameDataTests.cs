@@ -25,4 +25,19 @@ public class GameDataTests
         Assert.Equal(new[] { "Blue car", "Red car" }, GameData.OwnedCars);
         Assert.Equal(watched, GameData.LastSeeVideo);
     }
+
+    [Fact]
+    public void AllCarsAreCollectedFromSixtyThreeOwned()
+    {
+        World.Start();
+        for (int i = 2; i < 63; i++)
+        {
+            GameData.AddCar("Car " + i);
+        }
+        Assert.False(GameData.CollectedAllCars);
+        GameData.AddCar("Car 2");
+        Assert.False(GameData.CollectedAllCars);
+        GameData.AddCar("Car 63");
+        Assert.True(GameData.CollectedAllCars);
+    }
 }

@@ -294,8 +294,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return onEnableCalled; } }
     }
 
     public class YieldInstruction
@@ -346,11 +344,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             EngineLoop.routines.RemoveAll(r => r.owner == this && r.methodName == methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineLoop.routines.RemoveAll(r => ReferenceEquals(r.owner, this));
         }
 
         public void Invoke(string methodName, float time)
@@ -926,7 +919,6 @@ namespace UnityEngine
 
         public static float time { get { return (float)gameTime; } }
         public static float realtimeSinceStartup { get { return (float)realTime; } }
-        public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; }
         public static float timeScale { get; set; }
@@ -939,7 +931,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             gameTime = realTime = 0d;
-            unscaledDeltaTime = frameDelta = 0f;
+            frameDelta = 0f;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
@@ -948,7 +940,6 @@ namespace UnityEngine
         internal static void BeginFrame(float realDelta)
         {
             frameCount++;
-            unscaledDeltaTime = realDelta;
             // Summed in decimal steps, so that 50 frames of 0.02 s make exactly one second.
             realTime += (double)(decimal)realDelta;
             frameDelta = realDelta * timeScale;

@@ -90,12 +90,6 @@ namespace UnityEngine
             int value;
             return values.ContainsKey(key) && int.TryParse(values[key], out value) ? value : defaultValue;
         }
-
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-            Save();
-        }
     }
 
     public static class Resources
@@ -112,7 +106,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Backspace, Return, Escape, Space, Menu, UpArrow, DownArrow, LeftArrow, RightArrow }
+    public enum KeyCode { None, Escape, Space, Menu }
 
     public struct Touch
     {

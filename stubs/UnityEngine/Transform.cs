@@ -117,11 +117,6 @@ namespace UnityEngine
             return new Vector3(local.x / localScaleValue.x, local.y / localScaleValue.y, local.z / localScaleValue.z);
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
         public void LookAt(Transform target)
         {
             LookAt(target.position);
