@@ -28,6 +28,7 @@ public static class Program
         var city = Object.FindObjectsOfType<VirtualCity>()[0];
         city.OnGenerated.AddListener(() => Debug.Log("City centre: " + city.Center));
         var cop = Object.FindObjectsOfType<PursuitAI>()[0];
+        Object.FindObjectsOfType<PoliceManager>()[0].OnBusted.AddListener(() => Debug.Log("Busted!"));
         Debug.Log("Car: " + GameData.Car + ", money: " + GameData.Money);
         for (int second = 1; second <= 12; second++)
         {
@@ -52,6 +53,8 @@ public static class Program
         SceneManager.LoadScene("CarSelect");
         EngineLoop.Frame();
         var selector = Object.FindObjectsOfType<CarSelector>()[0];
+        Debug.Log("Cars: " + string.Join(", ", selector.GetComponentsInChildren<CarInfo>()
+            .Select(car => car.name + " at x=" + car.transform.position.x)));
         Print(selector);
         var drag = new PointerEventData { delta = new Vector2(selector.SpaceX / selector.Sensitive, 0f) };
         selector.OnInitializePotentialDrag(drag);
@@ -66,8 +69,16 @@ public static class Program
             selector.Buy();
             Print(selector);
         }
-        Debug.Log("Confirm");
-        selector.Confirm();
+        if (selector.SelectionOwned)
+        {
+            Debug.Log("Confirm");
+            selector.Confirm();
+        }
+        else
+        {
+            Debug.Log("Return");
+            selector.Return();
+        }
         EngineLoop.Frame();
         Debug.Log("Scene loaded: " + SceneManager.GetActiveScene().name + ", car: " + GameData.Car);
     }
