@@ -51,22 +51,28 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            var map = new Dictionary<Object, Object>();
-            var source = original as GameObject ?? ((Component)(Object)original).gameObject;
-            var copy = EngineLoop.Clone(source, parent, map);
-            copy.name = source.name + "(Clone)";
-            EngineLoop.Refresh(copy);
-            return (T)map[original];
+            return Copy(original, parent, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object
+        {
+            return Copy(original, parent, placed =>
+            {
+                placed.position = position;
+                placed.rotation = rotation;
+            });
+        }
+
+        static T Copy<T>(T original, Transform parent, Action<Transform> place) where T : Object
         {
             var map = new Dictionary<Object, Object>();
             var source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var copy = EngineLoop.Clone(source, parent, map);
             copy.name = source.name + "(Clone)";
-            copy.transform.position = position;
-            copy.transform.rotation = rotation;
+            if (place != null)
+            {
+                place(copy.transform);
+            }
             EngineLoop.Refresh(copy);
             return (T)map[original];
         }
@@ -584,7 +590,7 @@ namespace UnityEngine
         {
             foreach (var behaviour in LiveBehaviours().Where(b => !b.started))
             {
-                if (!behaviour.started && !behaviour.destroyed)
+                if (!behaviour.destroyed)
                 {
                     behaviour.started = true;
                     Send(behaviour, "Start", null);
