@@ -12,38 +12,16 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         [NonSerialized]
-        private List<UnityAction> m_Listeners;
-
-        private List<UnityAction> Listeners
-        {
-            get
-            {
-                if (m_Listeners == null)
-                {
-                    m_Listeners = new List<UnityAction>();
-                }
-                return m_Listeners;
-            }
-        }
+        private readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call)
         {
-            Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
+            listeners.Add(call);
         }
 
         public void Invoke()
         {
-            foreach (UnityAction call in Listeners.ToArray())
+            foreach (UnityAction call in listeners.ToArray())
             {
                 call();
             }
@@ -54,38 +32,16 @@ namespace UnityEngine.Events
     public class UnityEvent<T0>
     {
         [NonSerialized]
-        private List<UnityAction<T0>> m_Listeners;
-
-        private List<UnityAction<T0>> Listeners
-        {
-            get
-            {
-                if (m_Listeners == null)
-                {
-                    m_Listeners = new List<UnityAction<T0>>();
-                }
-                return m_Listeners;
-            }
-        }
+        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call)
         {
-            Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
+            listeners.Add(call);
         }
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> call in Listeners.ToArray())
+            foreach (UnityAction<T0> call in listeners.ToArray())
             {
                 call(arg0);
             }
