@@ -762,6 +762,7 @@ public class VirtualCity : MonoBehaviour
 
         var constanceSpeed = car.GetAddComponent<ConstanceSpeed>();
         constanceSpeed.velocity = velocity;
+        constanceSpeed.enabled = true;
     }
 
     public void OnTriggerEnter(Collider other)

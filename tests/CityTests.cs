@@ -114,6 +114,14 @@ public class CityTests
         Assert.All(cars.Select((c, i) => from[i] - Flat(c.localPosition)), d => Assert.Equal(city.CarSpeed * Time.fixedDeltaTime, d, 2));
         EngineLoop.Run(4f);
         Assert.All(cars, c => Assert.True(!c.GetComponent<ConstanceSpeed>().enabled && Flat(c.localPosition) < 9f));
+        city.ClearCity();
+        EngineLoop.Frame();
+        city.InitializeCity();
+        var again = Areas().SelectMany(a => Parts(a, "Traffic car")).ToList();
+        Assert.Contains(again, cars.Contains);
+        from = again.Select(c => Flat(c.localPosition)).ToList();
+        EngineLoop.Frame();
+        Assert.All(again.Select((c, i) => from[i] - Flat(c.localPosition)), d => Assert.True(d > 0.1f));
     }
 
     [Fact]
