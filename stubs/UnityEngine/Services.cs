@@ -39,7 +39,8 @@ namespace UnityEngine
         /// host points it elsewhere.
         /// </summary>
         public static string persistentDataPath { get; set; } = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity3d", productName);
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
+            "unity3d", productName);
 
         internal static void RaiseLog(string text, LogType type)
         {
