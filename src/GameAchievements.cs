@@ -70,7 +70,10 @@ public static class GameAchievements
             if (Achievements.TryGetValue(id, out achievement))
             {
                 if (!achievement.IsAchieved)
-                    ScoreManager.ReportAchievement(id, achievement.PercentComplete + steps, null);
+                {
+                    achievement.PercentComplete += steps;
+                    ScoreManager.ReportAchievement(id, achievement.PercentComplete, null);
+                }
             }
             else
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using UnityEngine;
 
 public class GameData
@@ -31,7 +32,7 @@ public class GameData
         // DateTime.MinValue means no video has been watched yet, which makes ads available at
         // once.
         lastSeeVideo = PlayerPrefs.HasKey("LastSeeVideo")
-                    ? DateTime.Parse(PlayerPrefs.GetString("LastSeeVideo"))
+                    ? DateTime.Parse(PlayerPrefs.GetString("LastSeeVideo"), CultureInfo.InvariantCulture)
                     : DateTime.MinValue;
     }
 
@@ -142,8 +143,8 @@ public class GameData
         set
         {
             lastSeeVideo = value;
-            // Stored with ToString and read back with DateTime.Parse, both in the current culture.
-            PlayerPrefs.SetString("LastSeeVideo", value.ToString());
+            // Stored and read back in the invariant culture, so a change of device language keeps it.
+            PlayerPrefs.SetString("LastSeeVideo", value.ToString(CultureInfo.InvariantCulture));
         }
     }
 }

@@ -15,9 +15,9 @@ public class ImageEffectQualityAdjuster : MonoBehaviour
 		// / 2073600, which is 0.
 		int score = SystemInfo.graphicsMemorySize * SystemInfo.processorCount / (Screen.width * Screen.height);
 
-		if (score >= 0)
+		if (score >= 2)
 			QualitySettings.SetQualityLevel(2);
-		else if (score >= 0)
+		else if (score >= 1)
 			QualitySettings.SetQualityLevel(1);
 		else
 			QualitySettings.SetQualityLevel(0);

@@ -22,8 +22,9 @@ public class PickupRandomizer : MonoBehaviour
 
     private void Spawn()
     {
-        // Despawns the previous pickup first so a re-enabled spawner never holds two.
-        if (pickup)
+        // Despawns the previous pickup first so a re-enabled spawner never holds two; one that was
+        // collected may already belong to another spawner.
+        if (pickup && pickup.transform.parent == transform)
         {
             TrashMan.despawn(pickup);
         }

@@ -258,6 +258,8 @@ public class VirtualCity : MonoBehaviour
 
     private Area[] areas = new Area[9];
 
+    private GameObject unfinishedArea;
+
     /// <summary>
     /// The city-space origin of the middle area. It jumps back toward zero after long drives.
     /// </summary>
@@ -434,6 +436,7 @@ public class VirtualCity : MonoBehaviour
 
     public void ClearCity()
     {
+        StopGeneration();
         for (int i = 0; i < 9; i++)
         {
             Area area = areas[i];
@@ -450,9 +453,9 @@ public class VirtualCity : MonoBehaviour
                     }
 
                     Destroy(area.AreaObject);
-                    ObjectPool<Area>.Release(area);
-                    areas[i] = null;
                 }
+                ObjectPool<Area>.Release(area);
+                areas[i] = null;
             }
         }
     }
@@ -629,8 +632,26 @@ public class VirtualCity : MonoBehaviour
         GenerateAreas();
         // Stops the previous run before starting a new one, so two runs never spread generation
         // over the same grid.
-        StopCoroutine("GenerateNewAreas");
+        StopGeneration();
         StartCoroutine("GenerateNewAreas");
+    }
+
+    /// <summary>
+    /// Stops the spread-out generation and returns the area it had half built to the pools.
+    /// </summary>
+    private void StopGeneration()
+    {
+        StopCoroutine("GenerateNewAreas");
+        if (unfinishedArea)
+        {
+            Transform trans = unfinishedArea.transform;
+            for (int j = trans.childCount - 1; j >= 0; j--)
+            {
+                TrashMan.despawn(trans.GetChild(j).gameObject);
+            }
+
+            Destroy(unfinishedArea);
+        }
     }
 
     /// <summary>
@@ -666,8 +687,9 @@ public class VirtualCity : MonoBehaviour
     {
         Area area = areas[index];
         // AreaObject is set only when the generator finishes, so an area whose run was stopped
-        // midway is built again from scratch.
+        // midway is built again from scratch; until then the object is unfinishedArea.
         var areaTrans = new GameObject("Area").transform;
+        unfinishedArea = areaTrans.gameObject;
         areaTrans.SetParent(transform, false);
         areaTrans.localPosition = area.Center;
 
@@ -731,6 +753,7 @@ public class VirtualCity : MonoBehaviour
 
         // record area game object for future destruction
         area.AreaObject = areaTrans.gameObject;
+        unfinishedArea = null;
     }
 
     private Transform GenerateLanes(Vector3 center, Quaternion rotation, Transform block)

@@ -87,7 +87,8 @@ public class CityTests
     public void ClearCityReturnsEveryAreaAndItsObjectsToThePools()
     {
         Play();
-        Drive(0f, 170f);
+        Player.transform.position = new Vector3(0f, 1f, 170f);
+        EngineLoop.Run(0.3f);
         var prefabs = new[] { city.Roads[0], city.Lands1[0], city.Lands2[0], city.Lands3[0], city.CarModels[0], city.RoadIntersection, city.Money };
         var parts = Areas().SelectMany(a => Parts(a)).ToList();
         int inactive = prefabs.Sum(TrashMan.InactiveCount);
@@ -96,6 +97,7 @@ public class CityTests
         Assert.All(parts, p => Assert.True(p && !p.gameObject.activeSelf));
         Assert.Equal(inactive + parts.Count, prefabs.Sum(TrashMan.InactiveCount));
         city.InitializeCity();
+        EngineLoop.Run(1f);
         AssertGrid();
     }
 
@@ -176,10 +178,12 @@ public class CityTests
     public void TheCityMovesToTheAreaThePlayerIsIn()
     {
         Play();
-        Drive(70f, 140f);
+        Player.transform.position = new Vector3(70f, 1f, 140f);
+        EngineLoop.Run(0.2f);
         Assert.Equal(new Vector3(0f, 0f, 200f), city.Center);
         Drive(-160f, -160f);
         Assert.Equal(new Vector3(-200f, 0f, 0f), city.Center);
+        AssertGrid();
     }
 
     [Fact]

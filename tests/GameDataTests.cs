@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -17,13 +18,17 @@ public class GameDataTests
         GameData.AddCar("Red car");
         GameData.AddCar("Red car");
         GameData.Car = "Red car";
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
         GameData.LastSeeVideo = watched;
 
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
         EngineLoop.Start();
         Assert.Equal(125, GameData.Money);
         Assert.Equal("Red car", GameData.Car);
         Assert.Equal(new[] { "Blue car", "Red car" }, GameData.OwnedCars);
         Assert.Equal(watched, GameData.LastSeeVideo);
+        CultureInfo.CurrentCulture = culture;
     }
 
     [Fact]

@@ -163,6 +163,7 @@ public class PickupTests
         var spot = new GameObject().AddComponent<PickupRandomizer>();
         spot.transform.position = Vector3.left * 20f;
         var kinds = "";
+        PickupBase last = null;
         for (int i = 0; i < 7; i++)
         {
             spot.Possibility = i < 6 ? 1f : 0f;
@@ -173,8 +174,15 @@ public class PickupTests
             Assert.Equal(i < 6 ? 1 : 0, pickups.Length);
             Assert.All(pickups, p => Assert.Equal(spot.transform.position, p.transform.position));
             kinds += string.Concat(pickups.Select(p => p.name + ","));
+            last = pickups.FirstOrDefault() ?? last;
         }
         Assert.True(kinds.Split(',').Distinct().Count() > 2);
+        var prefab = MainGame.Instance.Pickups.First(p => p.name + "(Clone)" == last.name);
+        Assert.Same(last.gameObject, TrashMan.spawn(prefab, Vector3.right * 20f));
+        spot.gameObject.SetActive(false);
+        spot.gameObject.SetActive(true);
+        EngineLoop.Frame();
+        Assert.True(last.gameObject.activeSelf);
     }
 
     [Fact]

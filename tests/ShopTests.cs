@@ -216,9 +216,10 @@ public class ShopTests
             GameAchievements.Unlock("newcar");
             GameAchievements.Report("allcars", 3);
             GameAchievements.Increment("t-steps", 2);
+            GameAchievements.Increment("t-steps", 2);
             GameAchievements.Increment("t-done");
             GameAchievements.Increment("t-new");
         }
-        Assert.Equal("[newcar, 1] [allcars, 3] [t-steps, 5] [t-new, 1]", string.Join(" ", ScoreManager.Reports));
+        Assert.Equal("[newcar, 1] [allcars, 3] [t-steps, 5] [t-steps, 7] [t-new, 1]", string.Join(" ", ScoreManager.Reports));
     }
 }

@@ -166,13 +166,13 @@ public class WidgetTests
         World.Start();
         Application.LogCallback record = (text, _, _) => log += text;
         Application.logMessageReceived += record;
-        QualitySettings.SetQualityLevel(0);
+        QualitySettings.SetQualityLevel(2);
         var tilt = new GameObject().AddComponent<TiltShift>();
         tilt.gameObject.AddComponent<ImageEffectQualityAdjuster>();
         Frame();
         Application.logMessageReceived -= record;
         Assert.Contains("Processor Count: " + SystemInfo.processorCount, log);
-        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.Equal(0, QualitySettings.GetQualityLevel());
         Assert.False(tilt.enabled);
     }
 
