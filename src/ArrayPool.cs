@@ -11,18 +11,18 @@ public static class ArrayPool<T>
 		{
 			return new T[minLength];
 		}
-		int num = 0;
+		int longest = 0;
 		int index = 0;
 		for (int i = 0; i < ArrayPool<T>.pool.Count; i++)
 		{
 			int length = ArrayPool<T>.pool[i].Length;
-			if (num < length)
+			if (longest < length)
 			{
-				num = length;
+				longest = length;
 				index = i;
 			}
 		}
-		if (num >= minLength)
+		if (longest >= minLength)
 		{
 			T[] result = ArrayPool<T>.pool[index];
 			ArrayPool<T>.pool.RemoveAt(index);

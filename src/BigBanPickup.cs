@@ -9,14 +9,14 @@ public class BigBanPickup : PickupBase
 	protected override void OnPickedUp()
 	{
 		Vector3 position = MainGame.Instance.Player.transform.position;
-		GameObject gameObject = TrashMan.spawn(this.Effect, position, Quaternion.identity, null);
-		TrashMan.despawnAfterDelay(gameObject, 5f);
-		Collider[] array = ArrayPool<Collider>.Get(20);
-		int num = Physics.OverlapSphereNonAlloc(position, this.ExplosionRadius, array, this.EffectedObjects);
-		for (int i = 0; i < num; i++)
+		GameObject effect = TrashMan.spawn(this.Effect, position, Quaternion.identity, null);
+		TrashMan.despawnAfterDelay(effect, 5f);
+		Collider[] colliders = ArrayPool<Collider>.Get(20);
+		int count = Physics.OverlapSphereNonAlloc(position, this.ExplosionRadius, colliders, this.EffectedObjects);
+		for (int i = 0; i < count; i++)
 		{
-			array[i].SendMessage("OnExploded", SendMessageOptions.DontRequireReceiver);
+			colliders[i].SendMessage("OnExploded", SendMessageOptions.DontRequireReceiver);
 		}
-		ArrayPool<Collider>.Release(array);
+		ArrayPool<Collider>.Release(colliders);
 	}
 }

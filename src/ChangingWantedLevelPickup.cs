@@ -7,10 +7,10 @@ public class ChangingWantedLevelPickup : PickupBase
 	protected override void OnPickedUp()
 	{
 		PoliceManager policeOfficer = MainGame.Instance.PoliceOfficer;
-		int num = policeOfficer.WantedLevel + this.LevelDelta;
-		if (num >= 1 && num <= policeOfficer.LevelUpScore.Length)
+		int level = policeOfficer.WantedLevel + this.LevelDelta;
+		if (level >= 1 && level <= policeOfficer.LevelUpScore.Length)
 		{
-			MainGame.Instance.PoliceOfficer.WantedLevel = num;
+			MainGame.Instance.PoliceOfficer.WantedLevel = level;
 		}
 	}
 }

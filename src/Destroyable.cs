@@ -51,23 +51,23 @@ public class Destroyable : MonoBehaviour
 
 	private void Explosion()
 	{
-		Collider[] array = ArrayPool<Collider>.Get(20);
-		Physics.OverlapSphereNonAlloc(base.transform.position, this.ExplosionRadius, array, LayerMask.GetMask(new string[]
+		Collider[] colliders = ArrayPool<Collider>.Get(20);
+		Physics.OverlapSphereNonAlloc(base.transform.position, this.ExplosionRadius, colliders, LayerMask.GetMask(new string[]
 		{
 			"Car"
 		}));
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (!(array[i] == null))
+			if (!(colliders[i] == null))
 			{
-				Rigidbody component = array[i].GetComponent<Rigidbody>();
-				if (component && !component.CompareTag("Player"))
+				Rigidbody body = colliders[i].GetComponent<Rigidbody>();
+				if (body && !body.CompareTag("Player"))
 				{
-					component.AddExplosionForce(this.ExplosionForce, base.transform.position, this.ExplosionRadius, 3f);
+					body.AddExplosionForce(this.ExplosionForce, base.transform.position, this.ExplosionRadius, 3f);
 				}
 			}
 		}
-		ArrayPool<Collider>.Release(array);
+		ArrayPool<Collider>.Release(colliders);
 	}
 
 	private void DoRebirth()
@@ -78,10 +78,10 @@ public class Destroyable : MonoBehaviour
 
 	private void Reset()
 	{
-		Collider component = base.GetComponent<Collider>();
-		if (component && !component.isTrigger)
+		Collider trigger = base.GetComponent<Collider>();
+		if (trigger && !trigger.isTrigger)
 		{
-			component.isTrigger = true;
+			trigger.isTrigger = true;
 		}
 		this.DestroyAudio = base.GetComponent<AudioSource>();
 	}

@@ -18,16 +18,16 @@ public class FlyingPickup : PickupBase
 	protected override void OnPickedUp()
 	{
 		Vector3 position = MainGame.Instance.Player.transform.position;
-		Collider[] array = ArrayPool<Collider>.Get(20);
-		int num = Physics.OverlapSphereNonAlloc(position, this.Radius, array, this.EffectObjects);
-		for (int i = 0; i < num; i++)
+		Collider[] colliders = ArrayPool<Collider>.Get(20);
+		int count = Physics.OverlapSphereNonAlloc(position, this.Radius, colliders, this.EffectObjects);
+		for (int i = 0; i < count; i++)
 		{
-			Rigidbody attachedRigidbody = array[i].attachedRigidbody;
+			Rigidbody attachedRigidbody = colliders[i].attachedRigidbody;
 			if (attachedRigidbody)
 			{
 				attachedRigidbody.AddExplosionForce(this.Force, position, this.Radius, 3f);
 			}
 		}
-		ArrayPool<Collider>.Release(array);
+		ArrayPool<Collider>.Release(colliders);
 	}
 }

@@ -89,7 +89,7 @@ public class GamePurchasement : MaterialDialog
                 Debug.LogFormat("ID: {0} Price: {1}", info.ID, info.FormattedPrice);
 
                 // Matches on ItemID. Store products with no matching item are ignored.
-                var item = Array.Find(Items, itme => itme.ItemID == info.ID);
+                var item = Array.Find(Items, model => model.ItemID == info.ID);
                 if (item != null)
                     item.PurchaseInfo = info;
             }

@@ -10,14 +10,14 @@ public static class ListPool<T>
 		{
 			return new List<T>(minLength);
 		}
-		int num = 0;
+		int largest = 0;
 		int index = 0;
 		for (int i = 0; i < ListPool<T>.pool.Count; i++)
 		{
 			int capacity = ListPool<T>.pool[i].Capacity;
-			if (num < capacity)
+			if (largest < capacity)
 			{
-				num = capacity;
+				largest = capacity;
 				index = i;
 			}
 		}

@@ -39,10 +39,10 @@ public class PursuitAI : InputComponent
         // which direction to go in?
         var nextPosition = NextPositionOnPath - transform.position;
         nextPosition.y = 0;
-        var forword = transform.forward;
-        forword.y = 0;
-        var angle = Vector3.Angle(forword, nextPosition)
-            * Mathf.Sign(Vector3.Cross(forword, nextPosition).y);
+        var forward = transform.forward;
+        forward.y = 0;
+        var angle = Vector3.Angle(forward, nextPosition)
+            * Mathf.Sign(Vector3.Cross(forward, nextPosition).y);
         // Halving the angle before normalising means the wheels reach full lock only when the
         // player is twice the maximum steer angle off the nose.
         var steer = angle / 2 / m_Controller.MaximumSteerAngle;

@@ -9,9 +9,9 @@ public class TrafficLight : MonoBehaviour {
 	public void OnTriggerEnter(Collider other)
     {
         if (other.CompareTag("Car")) {
-            var enable = other.GetComponent<ConstanceSpeed>();
-            if (enable != null) {
-                enable.enabled = false;
+            var constanceSpeed = other.GetComponent<ConstanceSpeed>();
+            if (constanceSpeed != null) {
+                constanceSpeed.enabled = false;
             }
         }
     }

@@ -247,10 +247,10 @@ public class VirtualCity : MonoBehaviour
             while (roadCount < targetRoadCount && roadsCandidates.Count > 0)
             {
                 int i = UnityEngine.Random.Range(0, roadsCandidates.Count);
-                int identifier = roadsCandidates[i];
+                int side = roadsCandidates[i];
                 roadsCandidates.RemoveAt(i);
 
-                HasRoad[identifier] = true;
+                HasRoad[side] = true;
                 roadCount ++;
             }
         }
@@ -548,10 +548,10 @@ public class VirtualCity : MonoBehaviour
                 {
                     // Clears the back link on the neighbour too, so no area kept in use points to
                     // an area back in the pool.
-                    int neighbourIdentifier = j > 1 ? j - 2 : j + 2;
+                    int oppositeSide = j > 1 ? j - 2 : j + 2;
                     if (area.Neighbours[j] != null)
                     {
-                        area.Neighbours[j].Neighbours[neighbourIdentifier] = null;
+                        area.Neighbours[j].Neighbours[oppositeSide] = null;
                         area.Neighbours[j] = null;
                     }
                 }
@@ -605,17 +605,17 @@ public class VirtualCity : MonoBehaviour
                 rootGameObject.GetComponentsInChildren(particles);
                 for (int j = 0; j < particles.Count; j++)
                 {
-                    var par = particles[j];
+                    var particleSystem = particles[j];
                     // Only up to 200 live particles per system are moved.
-                    var rightRes = ArrayPool<ParticleSystem.Particle>.Get(200);
-                    int count = par.GetParticles(rightRes);
+                    var liveParticles = ArrayPool<ParticleSystem.Particle>.Get(200);
+                    int count = particleSystem.GetParticles(liveParticles);
                     for (int k = 0; k < count; k++)
                     {
-                        rightRes[k].position += difference;
+                        liveParticles[k].position += difference;
                     }
 
-                    par.SetParticles(rightRes, count);
-                    ArrayPool<ParticleSystem.Particle>.Release(rightRes);
+                    particleSystem.SetParticles(liveParticles, count);
+                    ArrayPool<ParticleSystem.Particle>.Release(liveParticles);
                 }
                 ListPool<ParticleSystem>.Release(particles);
             }
