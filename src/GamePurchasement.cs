@@ -23,7 +23,7 @@ public class GamePurchasement : MaterialDialog
 
     public bool VideoAdsEnable { get { return GameData.VideoAdsEnable; } }
     public string VideoOpenTimeRemains { get { return GameData.VideoOpenTimeRemains; } }
-    public string VideoReward { get { return 20.ToString(); } }
+    public string VideoReward { get { return VideoAds.VideoReward.ToString(); } }
 
     public void Start()
     {
