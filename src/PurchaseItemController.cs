@@ -14,7 +14,7 @@ public class PurchaseItemController : MonoBehaviour
 	public void SetData(PurchaseItemModel model)
 	{
 		Info = model;
-		Info.OnInfoUpdated.AddListener(new UnityEngine.Events.UnityAction<InAppPurchaseInfo>(UpdateInfo));
+		Info.OnInfoUpdated.AddListener(UpdateInfo);
 		MoneyText.text = model.Money.ToString();
 	}
 
@@ -29,7 +29,7 @@ public class PurchaseItemController : MonoBehaviour
         OptionDataList list = new OptionDataList();
         list.options.Add(new OptionData(LanguageManager.Instance.GetTextValue("WeChat"), null, delegate
         {
-            Reign.MessageBoxManager.Show(string.Empty, LanguageManager.Instance.GetTextValue("WeChatDeclaration"), Reign.MessageBoxTypes.YES_NO, new Reign.MessageBoxCallback(this.PayInWeChat));
+            Reign.MessageBoxManager.Show(string.Empty, LanguageManager.Instance.GetTextValue("WeChatDeclaration"), Reign.MessageBoxTypes.YES_NO, this.PayInWeChat);
         }));
 		list.options.Add(new OptionData("Google Play", null, PayInGooglePlay));
         simpleList.Initialize(list, null, LanguageManager.Instance.GetTextValue("Select Payment Method"), MaterialIconHelper.GetIcon(MaterialIconEnum.MONETIZATION_ON));
@@ -43,7 +43,7 @@ public class PurchaseItemController : MonoBehaviour
 			return;
 		}
 		LoadingDialog.Show();
-		BmobPay.Pay(LanguageManager.Instance.GetTextValue(this.Info.PurchaseID.ID), string.Empty, (double) this.Info.PurchaseID.Price, BmobPay.PayMethod.WX, new BmobPay.PayCallbackMethod(this.bmobPayCallback));
+		BmobPay.Pay(LanguageManager.Instance.GetTextValue(this.Info.PurchaseID.ID), string.Empty, (double) this.Info.PurchaseID.Price, BmobPay.PayMethod.WX, this.bmobPayCallback);
 	}
 
 	private void PayInAlipay(Reign.MessageBoxResult result)
@@ -53,13 +53,13 @@ public class PurchaseItemController : MonoBehaviour
 			return;
 		}
 		LoadingDialog.Show();
-		BmobPay.Pay(LanguageManager.Instance.GetTextValue(this.Info.PurchaseID.ID), string.Empty, (double) this.Info.PurchaseID.Price, BmobPay.PayMethod.ALI, new BmobPay.PayCallbackMethod(this.bmobPayCallback));
+		BmobPay.Pay(LanguageManager.Instance.GetTextValue(this.Info.PurchaseID.ID), string.Empty, (double) this.Info.PurchaseID.Price, BmobPay.PayMethod.ALI, this.bmobPayCallback);
 	}
 
 	private void PayInGooglePlay()
 	{
 		LoadingDialog.Show();
-        InAppPurchaseManager.MainInAppAPI.Buy(Info.ItemID, new InAppPurchaseBuyCallbackMethod(buyAppCallback));
+        InAppPurchaseManager.MainInAppAPI.Buy(Info.ItemID, buyAppCallback);
 	}
 
 	private void bmobPayCallback(string orderId, BmobPay.PayResult result)
@@ -67,7 +67,7 @@ public class PurchaseItemController : MonoBehaviour
 		LoadingDialog.Hide();
 		if (result.IsSucceed)
 		{
-			GameData.Money = GameData.Money + Info.Money;
+			GameData.Money += Info.Money;
 			Reign.MessageBoxManager.Show(LanguageManager.Instance.GetTextValue("Congrats"), LanguageManager.Instance.GetTextValue("ChargeSuccessfully"));
 			return;
 		}

@@ -21,7 +21,7 @@ public class ShareGame : MonoBehaviour
 		}
 		yield return null;
 		yield return new WaitForEndOfFrame();
-		ReignServices.CaptureScreenShot(new ReignServices.CaptureScreenShotCallbackMethod(this.OnScreenShotCaptured));
+		ReignServices.CaptureScreenShot(this.OnScreenShotCaptured);
 	}
 
 	private void OnScreenShotCaptured(byte[] imageData)

@@ -63,7 +63,7 @@ public class TankTurret : InputComponent
             if (cops.Count <= 0)
                 return null;
             var minDist = float.PositiveInfinity;
-            var minDistCop = (Transform)null;
+            Transform minDistCop = null;
             for (int i = 0; i < cops.Count; i++)
             {
                 if (!cops[i].GetComponent<CharacterStatus>().Functional)

@@ -12,7 +12,7 @@ public class VideoAds
 		if (Advertisement.IsReady("rewardedVideo"))
 		{
 			ShowOptions showOptions = new ShowOptions {
-				resultCallback = new Action<ShowResult>(VideoAds.HandleShowResult)
+				resultCallback = VideoAds.HandleShowResult
 			};
 			Advertisement.Show("rewardedVideo", showOptions);
 		}

@@ -699,7 +699,7 @@ public class VirtualCity : MonoBehaviour
         {
             if (area.HasRoad[i])
             {
-                Transform lanes = GenerateLanes(Area.RoadOffset[i]*offset, Quaternion.identity, areaTrans);
+                GenerateLanes(Area.RoadOffset[i]*offset, Quaternion.identity, areaTrans);
                 if (UnityEngine.Random.value < MoneyOnRoad)
                 {
                     var money = TrashMan.spawn(Money, default(Vector3), default(Quaternion), areaTrans).transform;

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class WantedIndicator : MonoBehaviour
@@ -17,9 +16,9 @@ public class WantedIndicator : MonoBehaviour
 	public void Start()
 	{
 		this.police = MainGame.Instance.PoliceOfficer;
-		this.police.OnBusting.AddListener(new UnityEngine.Events.UnityAction(this.ShowIndicator));
-		this.police.OnBustFailed.AddListener(new UnityEngine.Events.UnityAction(this.HideIndicator));
-		this.police.OnBusted.AddListener(new UnityEngine.Events.UnityAction(this.HideIndicator));
+		this.police.OnBusting.AddListener(this.ShowIndicator);
+		this.police.OnBustFailed.AddListener(this.HideIndicator);
+		this.police.OnBusted.AddListener(this.HideIndicator);
 	}
 
 	private void Update()
