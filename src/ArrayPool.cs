@@ -7,15 +7,15 @@ public static class ArrayPool<T>
 
 	public static T[] Get(int minLength)
 	{
-		if (ArrayPool<T>.pool.Count == 0)
+		if (pool.Count == 0)
 		{
 			return new T[minLength];
 		}
 		int longest = 0;
 		int index = 0;
-		for (int i = 0; i < ArrayPool<T>.pool.Count; i++)
+		for (int i = 0; i < pool.Count; i++)
 		{
-			int length = ArrayPool<T>.pool[i].Length;
+			int length = pool[i].Length;
 			if (longest < length)
 			{
 				longest = length;
@@ -24,17 +24,17 @@ public static class ArrayPool<T>
 		}
 		if (longest >= minLength)
 		{
-			T[] result = ArrayPool<T>.pool[index];
-			ArrayPool<T>.pool.RemoveAt(index);
+			T[] result = pool[index];
+			pool.RemoveAt(index);
 			return result;
 		}
-		ArrayPool<T>.pool.RemoveAt(index);
+		pool.RemoveAt(index);
 		return new T[minLength];
 	}
 
 	public static void Release(T[] data)
 	{
 		Array.Clear(data, 0, data.Length);
-		ArrayPool<T>.pool.Add(data);
+		pool.Add(data);
 	}
 }

@@ -31,6 +31,5 @@ public class BoostPickup : PickupBase
 			yield return 0f;
 		}
 		TrashMan.despawn(effect);
-		yield break;
 	}
 }

@@ -18,6 +18,5 @@ public class ChangingCarPickup : PickupBase
 		MainGame.Instance.SwitchCar(this.ChangeableCars[UnityEngine.Random.Range(0, this.ChangeableCars.Length)]);
 		yield return Timing.WaitForSeconds(this.Duration);
 		MainGame.Instance.SwitchCar(GameData.Car);
-		yield break;
 	}
 }

@@ -52,13 +52,10 @@ public class Destroyable : MonoBehaviour
 	private void Explosion()
 	{
 		Collider[] colliders = ArrayPool<Collider>.Get(20);
-		Physics.OverlapSphereNonAlloc(base.transform.position, this.ExplosionRadius, colliders, LayerMask.GetMask(new string[]
-		{
-			"Car"
-		}));
+		Physics.OverlapSphereNonAlloc(base.transform.position, this.ExplosionRadius, colliders, LayerMask.GetMask("Car"));
 		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (!(colliders[i] == null))
+			if (colliders[i] != null)
 			{
 				Rigidbody body = colliders[i].GetComponent<Rigidbody>();
 				if (body && !body.CompareTag("Player"))

@@ -2,17 +2,13 @@ using UnityEngine;
 
 public class FlyingPickup : PickupBase
 {
-	public float Force = 2E+06f;
+	public float Force = 2000000f;
 	public float Radius = 10f;
 	public LayerMask EffectObjects;
 
 	public void Reset()
 	{
-		this.EffectObjects = LayerMask.GetMask(new string[]
-		{
-			"Player",
-			"Car"
-		});
+		this.EffectObjects = LayerMask.GetMask("Player", "Car");
 	}
 
 	protected override void OnPickedUp()

@@ -6,29 +6,29 @@ public static class ListPool<T>
 
 	public static List<T> Get(int minLength)
 	{
-		if (ListPool<T>.pool.Count == 0)
+		if (pool.Count == 0)
 		{
 			return new List<T>(minLength);
 		}
 		int largest = 0;
 		int index = 0;
-		for (int i = 0; i < ListPool<T>.pool.Count; i++)
+		for (int i = 0; i < pool.Count; i++)
 		{
-			int capacity = ListPool<T>.pool[i].Capacity;
+			int capacity = pool[i].Capacity;
 			if (largest < capacity)
 			{
 				largest = capacity;
 				index = i;
 			}
 		}
-		List<T> result = ListPool<T>.pool[index];
-		ListPool<T>.pool.RemoveAt(index);
+		List<T> result = pool[index];
+		pool.RemoveAt(index);
 		return result;
 	}
 
 	public static void Release(List<T> list)
 	{
 		list.Clear();
-		ListPool<T>.pool.Add(list);
+		pool.Add(list);
 	}
 }

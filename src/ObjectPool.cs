@@ -19,18 +19,18 @@ public static class ObjectPool<T>
 
 	public static T Get()
 	{
-		if (ObjectPool<T>.pool.Count == 0)
+		if (pool.Count == 0)
 		{
-			return ObjectPool<T>.Initializer();
+			return Initializer();
 		}
-		T result = ObjectPool<T>.pool[ObjectPool<T>.pool.Count - 1];
-		ObjectPool<T>.pool.RemoveAt(ObjectPool<T>.pool.Count - 1);
+		T result = pool[pool.Count - 1];
+		pool.RemoveAt(pool.Count - 1);
 		return result;
 	}
 
 	public static void Release(T obj)
 	{
-		ObjectPool<T>.Finalizer(obj);
-		ObjectPool<T>.pool.Add(obj);
+		Finalizer(obj);
+		pool.Add(obj);
 	}
 }
