@@ -444,15 +444,7 @@ public class VirtualCity : MonoBehaviour
             {
                 if (area.AreaObject)
                 {
-                    Transform trans = area.AreaObject.transform;
-                    // Only the direct children are despawned; the container itself is destroyed
-                    // after.
-                    for (int j = trans.childCount - 1; j >= 0; j--)
-                    {
-                        TrashMan.despawn(trans.GetChild(j).gameObject);
-                    }
-
-                    Destroy(area.AreaObject);
+                    DespawnArea(area.AreaObject);
                 }
                 ObjectPool<Area>.Release(area);
                 areas[i] = null;
@@ -534,13 +526,7 @@ public class VirtualCity : MonoBehaviour
                 if (area.AreaObject)
                 {
                     // recycle cars
-                    Transform trans = area.AreaObject.transform;
-                    for (int j = trans.childCount - 1; j >= 0; j--)
-                    {
-                        TrashMan.despawn(trans.GetChild(j).gameObject);
-                    }
-
-                    Destroy(area.AreaObject);
+                    DespawnArea(area.AreaObject);
                     area.AreaObject = null;
                 }
                 // unlink from neighbours
@@ -644,14 +630,22 @@ public class VirtualCity : MonoBehaviour
         StopCoroutine("GenerateNewAreas");
         if (unfinishedArea)
         {
-            Transform trans = unfinishedArea.transform;
-            for (int j = trans.childCount - 1; j >= 0; j--)
-            {
-                TrashMan.despawn(trans.GetChild(j).gameObject);
-            }
-
-            Destroy(unfinishedArea);
+            DespawnArea(unfinishedArea);
         }
+    }
+
+    /// <summary>
+    /// Returns the area object's direct children to the pools, then destroys the container.
+    /// </summary>
+    private void DespawnArea(GameObject areaObject)
+    {
+        Transform trans = areaObject.transform;
+        for (int j = trans.childCount - 1; j >= 0; j--)
+        {
+            TrashMan.despawn(trans.GetChild(j).gameObject);
+        }
+
+        Destroy(areaObject);
     }
 
     /// <summary>
